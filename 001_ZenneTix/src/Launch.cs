@@ -25,8 +25,7 @@ namespace ZenneTix
             {
                 var path = Path.Combine(
                             Path.GetDirectoryName(
-                                System.Diagnostics.Process.GetCurrentProcess()
-                                .MainModule.FileName
+                                Application.ExecutablePath
                                 ) + "",
                             "game");
                 using (var proc = System.Diagnostics.Process.Start(Path.Combine(path, Macro.exe), arguments))
@@ -63,8 +62,7 @@ namespace ZenneTix
             {
                 var path = Path.Combine(
                             (Path.GetDirectoryName(
-                                System.Diagnostics.Process.GetCurrentProcess()
-                                .MainModule.FileName
+                                Application.ExecutablePath
                                 ) + ""));
                 using (var proc = System.Diagnostics.Process.Start(
                     Path.Combine(path, "sendMsg.exe"), arguments))
