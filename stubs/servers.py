@@ -70,7 +70,7 @@ class Server(socketserver.ThreadingMixIn, http.server.HTTPServer):
 if __name__ == "__main__":
     if not os.path.exists(CERT):
         subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-days", "3650",
-                        "-subj", "/CN=stubs", "-keyout", KEY, "-out", CERT, "-addext",
+                        "-subj", "/CN=stubs-" + os.urandom(4).hex(), "-keyout", KEY, "-out", CERT, "-addext",
                         "subjectAltName=" + ",".join("DNS:" + h for h in HTTPS_HOSTS)],
                        check=True, capture_output=True)
     Server(("127.0.0.1", PORT), Handler).serve_forever()
