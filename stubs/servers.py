@@ -1,12 +1,28 @@
 """Stand-in for the game's servers: an HTTP proxy on 127.0.0.1 that answers every .example host
 itself (https through CONNECT, with a self-signed certificate) and logs each request."""
-import hashlib, http.server, json, os, socketserver, ssl, subprocess, sys, urllib.parse
+import hashlib, http.server, io, json, os, socketserver, ssl, subprocess, urllib.parse, zipfile
 
 HERE = os.path.dirname(os.path.abspath(__file__))
 PORT = int(os.environ.get("STUBS_PORT", "8888"))
 LOG = os.environ.get("STUBS_LOG", os.path.join(HERE, "log.txt"))
 CERT, KEY = os.path.join(HERE, "cert.pem"), os.path.join(HERE, "key.pem")
-HTTPS_HOSTS = ["service.games-portal.example", "api.channel-login.example"]
+HTTPS_HOSTS = ["service.games-portal.example", "api.channel-login.example", "report.example"]
+
+
+def cdn(path):
+    """The file stubs/cdn/<path>, or for <path>.zip a zip of the folder stubs/cdn/<path>/."""
+    local = os.path.join(HERE, "cdn", path.lstrip("/"))
+    if os.path.isfile(local):
+        return 200, open(local, "rb").read()
+    folder = local[:-len(".zip")]
+    if not local.endswith(".zip") or not os.path.isdir(folder):
+        return 404, b"not found"
+    data = io.BytesIO()
+    with zipfile.ZipFile(data, "w") as archive:
+        for parent, _, files in os.walk(folder):
+            for name in files:
+                archive.write(os.path.join(parent, name), os.path.relpath(os.path.join(parent, name), folder))
+    return 200, data.getvalue()
 
 
 def login(query):
@@ -33,6 +49,7 @@ class Handler(http.server.BaseHTTPRequestHandler):
         self.rfile = self.connection.makefile("rb")
         self.wfile = self.connection.makefile("wb")
         self.tunnel = "https://" + self.path.split(":")[0]
+        self.close_connection = False
 
     def do_GET(self):
         self.answer()
@@ -53,9 +70,11 @@ class Handler(http.server.BaseHTTPRequestHandler):
             status, text = 200, self.client_address[0]
         elif parts.netloc == HTTPS_HOSTS[1] and parts.path == "/dy/channel/login":
             status, text = 200, json.dumps(login(parts.query))
-        elif parts.netloc == "dssp.analytics.example":
+        elif parts.netloc in ("dssp.analytics.example", "stats.example:8001", HTTPS_HOSTS[2]):
             status, text = 200, json.dumps({"code": 0})
-        data = text.encode()
+        elif parts.netloc == "cdn.example":
+            status, text = cdn(parts.path)
+        data = text if isinstance(text, bytes) else text.encode()
         self.send_response(status)
         self.send_header("Content-Length", str(len(data)))
         self.end_headers()

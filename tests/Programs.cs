@@ -21,14 +21,14 @@ namespace Tests
         }
 
         /// <summary>A copy of the project's output folder, less the files under skip.</summary>
-        public static string CopyOutput(string project, string skip = "\0")
+        public static string CopyOutput(string project, string skip = null)
         {
             var from = Output(project);
             var to = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
             {
                 var target = Path.Combine(to, file.Substring(from.Length + 1));
-                if (target.StartsWith(Path.Combine(to, skip))) continue;
+                if (skip != null && target.StartsWith(Path.Combine(to, skip))) continue;
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 File.Copy(file, target);
             }
@@ -53,7 +53,10 @@ namespace Tests
                     if (until == null ? process.HasExited : added.Contains(until)) break;
                 }
                 if (!process.HasExited) process.Kill();
+                process.WaitForExit();
             }
+            // Lets the game stand-in's shells end: GameDownLoad's start fails on a process that ends while it reads the list.
+            Thread.Sleep(500);
             return added;
         }
     }
