@@ -8,9 +8,9 @@ namespace Tests
     {
         const string Game = "publish.exe uid=player1,token=t1,pf=pc,extend=e1\n";
 
-        static string Run(string folder, string arguments = "-uid=player1 -token=t1 -pf=pc -extend=e1")
+        static string Run(string folder, string arguments = "-uid=player1 -token=t1 -pf=pc -extend=e1", string unreachable = null)
         {
-            return Programs.Run(Path.Combine(folder, "GameDownLoad.exe"), arguments, "publish.exe");
+            return Programs.Run(Path.Combine(folder, "GameDownLoad.exe"), arguments, "publish.exe", unreachable);
         }
 
         [Fact]
@@ -33,6 +33,12 @@ namespace Tests
             File.WriteAllText(Path.Combine(folder, "sg/publish.json"), "{\"appVersion\": \"1.0.0\"}");
             Assert.Contains("GET http://cdn.example/sg/1.0.1.zip\n", Run(folder));
             Assert.Contains("1.0.1", File.ReadAllText(Path.Combine(folder, "sg/publish.json")));
+        }
+
+        [Fact]
+        public void LaunchesTheGameWhenTheStatsServerIsUnreachable()
+        {
+            Assert.EndsWith(Game, Run(Programs.CopyOutput("002_GameDownLoad"), unreachable: "http://stats.example:8001"));
         }
 
         [Fact]

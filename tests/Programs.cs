@@ -37,14 +37,16 @@ namespace Tests
 
         /// <summary>
         /// Runs exe until it ends, or when until is given, until the log shows it (the program is then ended);
-        /// returns the log lines that the run added.
+        /// returns the log lines that the run added. The hosts in unreachable (no_proxy patterns) bypass the stand-ins and are not found.
         /// </summary>
-        public static string Run(string exe, string arguments, string until = null)
+        public static string Run(string exe, string arguments, string until = null, string unreachable = null)
         {
             var log = Environment.GetEnvironmentVariable("STUBS_LOG");
             var start = File.Exists(log) ? new FileInfo(log).Length : 0;
             var added = "";
-            using (var process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments) { UseShellExecute = false }))
+            var info = new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments) { UseShellExecute = false };
+            if (unreachable != null) info.EnvironmentVariables["no_proxy"] = unreachable;
+            using (var process = Process.Start(info))
             {
                 for (int i = 0; i < 600; i++, Thread.Sleep(100))
                 {

@@ -17,6 +17,21 @@ namespace Tests
         }
 
         [Fact]
+        public void StartsTheGameWhenTheAnalyticsServersAreUnreachable()
+        {
+            var log = Programs.Run(Path.Combine(Programs.Output("001_ZenneTix"), "ZenneTix.exe"), "player1 4242", null,
+                "*service.games-portal.example,http://dssp.analytics.example");
+            Assert.Matches("(?s)/dy/channel/login.*\nsg_web.exe -uid=.*\nsendMsg.exe 4242 1\n", log);
+        }
+
+        [Fact]
+        public void SendsAChannelParamWithReservedCharactersWhole()
+        {
+            var log = Programs.Run(Path.Combine(Programs.Output("001_ZenneTix"), "ZenneTix.exe"), "a&b=c 4242");
+            Assert.Contains("&channel_param=a%26b%3Dc&", log);
+        }
+
+        [Fact]
         public void ReportsAFailedStartWhenTheGameIsMissing()
         {
             var folder = Programs.CopyOutput("001_ZenneTix", "game");

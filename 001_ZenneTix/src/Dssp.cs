@@ -26,7 +26,15 @@ namespace ZenneTix
                 otherIP = "没有可用的连接";
             }
 
-            var remoteIp = Request.Get("https://service.games-portal.example/api/host");
+            var remoteIp = "";
+            try
+            {
+                remoteIp = Request.Get("https://service.games-portal.example/api/host");
+            }
+            catch (WebException ex)
+            {
+                Console.WriteLine(ex.Message);
+            }
             if (remoteIp != "") {
                 return remoteIp;
             }else if (interNetIP.Length > 0)
@@ -132,7 +140,14 @@ namespace ZenneTix
             JArray jData = new JArray() { };
             jData.Add(info);
             jo["data"] = jData;
-            Console.WriteLine(Request.Post(url, sendData.ToString()));
+            try
+            {
+                Console.WriteLine(Request.Post(url, sendData.ToString()));
+            }
+            catch (WebException ex)
+            {
+                Console.WriteLine(ex.Message);
+            }
         }
     }
 }

@@ -28,13 +28,13 @@ namespace ZenneTix
             {
 
                 JProperty prop = child as JProperty;
-                strData += prop.Name + "=" + prop.Value.ToString() + "&";
+                strData += prop.Name + "=" + Uri.EscapeDataString(prop.Value.ToString()) + "&";
             }
 
-            if (strData.Contains("\r\n"))
+            if (strData.Contains("%0D%0A"))
             {
-                strData = Regex.Replace(strData, @"\r\n", "");
-                strData = Regex.Replace(strData, " ", "");
+                strData = Regex.Replace(strData, "%0D%0A", "");
+                strData = Regex.Replace(strData, "%20", "");
             }
 
 

@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 
@@ -16,7 +17,16 @@ namespace ZenneTix
             }
 
             Dssp.Send(1);//启动器启动
-            JObject res = JObject.Parse(Login.Channel(channel_param));
+            JObject res;
+            try
+            {
+                res = JObject.Parse(Login.Channel(channel_param));
+            }
+            catch (WebException ex)
+            {
+                Console.WriteLine(ex.Message);
+                res = new JObject();
+            }
             if (res["data"] == null)
             {
                 MessageBox.Show("登录失败，请重试");

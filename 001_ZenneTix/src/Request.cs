@@ -15,6 +15,7 @@ namespace ZenneTix
                 NetworkInterface[] fNetworkInterfaces = NetworkInterface.GetAllNetworkInterfaces();
                 for (int i = 0; i < fNetworkInterfaces.Length; i++)
                 {
+                    if (fNetworkInterfaces[i].NetworkInterfaceType == NetworkInterfaceType.Loopback || fNetworkInterfaces[i].OperationalStatus != OperationalStatus.Up) continue;
                     return BitConverter.ToString(fNetworkInterfaces[i].GetPhysicalAddress().GetAddressBytes());
                 }
             }

@@ -108,7 +108,7 @@ namespace GameDownLoad
 		}
 		private void DownLoadFail(string message)
 		{
-			MsgHandler.ReportInfos(MsgHandler.TYPE_EXCEPTION, "\"Download_Fail\":\"" + message + "\"");
+			MsgHandler.ReportInfos(MsgHandler.TYPE_EXCEPTION, "\"Download_Fail\":" + JsonConvert.ToString(message));
 			MessageBox.Show("下载失败，请重试");
 			Environment.Exit(0);
 		}

@@ -147,7 +147,7 @@ namespace GameDownLoad
 			StreamReader streamReader = null;
 			try
 			{
-                httpWebRequest = (WebRequest.Create("https://report.example/api/qqconvert?account="+uid+"&ieme=0&login_type="+actionType.ToString()+"&player_id=0") as HttpWebRequest);
+                httpWebRequest = (WebRequest.Create("https://report.example/api/qqconvert?account="+Uri.EscapeDataString(uid)+"&ieme=0&login_type="+actionType.ToString()+"&player_id=0") as HttpWebRequest);
 
                 httpWebRequest.ProtocolVersion = HttpVersion.Version10;
 				httpWebRequest.Method = "POST";
@@ -233,9 +233,9 @@ namespace GameDownLoad
 					streamReader.ReadToEnd();
 				}
 			}
-			catch (Exception)
+			catch (WebException ex)
 			{
-				throw;
+				Console.WriteLine(ex.Message);
 			}
 			finally
 			{
@@ -275,13 +275,13 @@ namespace GameDownLoad
 			{
 				// The trailing space separates the path from the arguments in the WinExec command
 				// line.
-				exeName = Application.StartupPath + "/sg_tmp/publish.exe ";
+				exeName = "\"" + Application.StartupPath + "/sg_tmp/publish.exe\" ";
 			}
 			else
 			{
-				exeName = Application.StartupPath + "/sg/publish.exe ";
+				exeName = "\"" + Application.StartupPath + "/sg/publish.exe\" ";
 			}
-			int num = MsgHandler.WinExec(exeName + arguments, 1);
+			int num = MsgHandler.WinExec(exeName + "\"" + arguments + "\"", 1);
 			string text = "";
 			// WinExec returns a value above 31 on success. Codes without a message leave text
 			// empty, so only the number is reported.
