@@ -5,7 +5,7 @@ using System.Text;
 using System.Threading;
 using Xunit;
 
-// The programs under test share $STUBS_LOG, and GameDownLoad runs only one copy at a time.
+// The programs under test share $STUBS_LOG.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests
@@ -57,8 +57,6 @@ namespace Tests
                 if (!process.HasExited) process.Kill();
                 process.WaitForExit();
             }
-            // Lets the game stand-in's shells end: GameDownLoad's start fails on a process that ends while it reads the list.
-            Thread.Sleep(500);
             return added;
         }
     }

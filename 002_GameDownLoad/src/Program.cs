@@ -14,7 +14,7 @@ namespace GameDownLoad
 		{
 			// Only one copy may run. Any other process with the same name counts as a running
 			// copy.
-			Process[] processes = Process.GetProcesses();
+			Process[] processes = Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName);
             Process current = Process.GetCurrentProcess();
             bool flag = false;
             for (int i = 0; i < processes.Length; i++) {
