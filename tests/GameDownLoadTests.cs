@@ -16,7 +16,7 @@ namespace Tests
         [Fact]
         public void DownloadsTheGameOnceAndLaunchesItEachRun()
         {
-            var folder = Programs.CopyOutput("002_GameDownLoad", "sg");
+            var folder = Programs.CopyOutput("GameDownLoad", "sg");
             Assert.Matches("(?s)^POST http://stats.example:8001/api/device_information/.*/api/qqconvert\\?[^\n]*login_type=1&"
                 + ".*GET http://cdn.example/sg/md5.json\n.*GET http://cdn.example/sg/1.0.1.zip\n.*login_type=9&[^\n]*\n" + Game, Run(folder));
             Assert.True(File.Exists(Path.Combine(folder, "sg/publish.json")));
@@ -28,7 +28,7 @@ namespace Tests
         [Fact]
         public void DownloadsAgainWhenTheGameIsOutOfDate()
         {
-            var folder = Programs.CopyOutput("002_GameDownLoad", "sg");
+            var folder = Programs.CopyOutput("GameDownLoad", "sg");
             Directory.CreateDirectory(Path.Combine(folder, "sg"));
             File.WriteAllText(Path.Combine(folder, "sg/publish.json"), "{\"appVersion\": \"1.0.0\"}");
             Assert.Contains("GET http://cdn.example/sg/1.0.1.zip\n", Run(folder));
@@ -38,13 +38,13 @@ namespace Tests
         [Fact]
         public void LaunchesTheGameWhenTheStatsServerIsUnreachable()
         {
-            Assert.EndsWith(Game, Run(Programs.CopyOutput("002_GameDownLoad", "sg"), unreachable: "http://stats.example:8001"));
+            Assert.EndsWith(Game, Run(Programs.CopyOutput("GameDownLoad", "sg"), unreachable: "http://stats.example:8001"));
         }
 
         [Fact]
         public void IgnoresAnArgumentWithTwoEqualSigns()
         {
-            var log = Run(Programs.CopyOutput("002_GameDownLoad", "sg"), "-uid=player1 -token=a=b -pf=pc -extend=e1");
+            var log = Run(Programs.CopyOutput("GameDownLoad", "sg"), "-uid=player1 -token=a=b -pf=pc -extend=e1");
             Assert.Contains("publish.exe uid=player1,token=,pf=pc,extend=e1\n", log);
         }
 
