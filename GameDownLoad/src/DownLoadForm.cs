@@ -66,7 +66,7 @@ namespace GameDownLoad
 				PublishJson publishJson = File.Exists(publishPath) ? JsonConvert.DeserializeObject<PublishJson>(File.ReadAllText(publishPath)) : null;
 				if (publishJson != null && publishJson.appVersion == md5Json.version)
 				{
-					this.msgHandler.ReqestNewConnection();
+					this.msgHandler.LaunchGame();
 					return;
 				}
 				this.msgHandler.ReportToServer(3);
@@ -104,7 +104,7 @@ namespace GameDownLoad
 				this.DownLoadFail(ex.Message);
 			}
 			this.msgHandler.ReportToServer(5);
-			this.msgHandler.ReqestNewConnection();
+			this.msgHandler.LaunchGame();
 		}
 		private void DownLoadFail(string message)
 		{

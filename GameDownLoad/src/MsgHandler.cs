@@ -1,8 +1,6 @@
 using NS_SolreTecApi;
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Management;
 using System.Net;
 using System.Runtime.InteropServices;
@@ -22,7 +20,7 @@ namespace GameDownLoad
         public static string TYPE_EXCEPTION = "downloader_exception/";
 		private Timer aTimer;
 		[DllImport("kernel32.dll")]
-		public static extern int WinExec(string exeName, int operType);
+		public static extern int WinExec(string cmdLine, int cmdShow);
 		private string token = "";
 		public string pf = "";
 		private string extend = "";
@@ -32,38 +30,26 @@ namespace GameDownLoad
 		/// </summary>
 		public MsgHandler()
 		{
-			foreach (string text in Environment.GetCommandLineArgs())
+			foreach (string arg in Environment.GetCommandLineArgs())
 			{
-				string[] array = text.Split(new char[]
+				string[] pair = arg.Split('=');
+				if (pair.Length == 2)
 				{
-					'='
-				});
-				if (array.Length == 2)
-				{
-					if (array[0] == "-uid")
+					if (pair[0] == "-uid")
 					{
-						MsgHandler.uid = array[1];
+						MsgHandler.uid = pair[1];
 					}
-					else
+					else if (pair[0] == "-token")
 					{
-						if (array[0] == "-token")
-						{
-							this.token = array[1];
-						}
-						else
-						{
-							if (array[0] == "-pf")
-							{
-								this.pf = array[1];
-							}
-							else
-							{
-								if (array[0] == "-extend")
-								{
-									this.extend = array[1];
-								}
-							}
-						}
+						this.token = pair[1];
+					}
+					else if (pair[0] == "-pf")
+					{
+						this.pf = pair[1];
+					}
+					else if (pair[0] == "-extend")
+					{
+						this.extend = pair[1];
 					}
 				}
 			}
@@ -81,7 +67,7 @@ namespace GameDownLoad
 			try
 			{
 				string text = "{\"data\": [{\"openId\":\"" + MsgHandler.uid + "\",";
-				text = text + "\"Memory\":\"" + DownLoadForm.GetSize(SystemUtil.GetPhisicalMemory()) + "\",";
+				text = text + "\"Memory\":\"" + DownLoadForm.GetSize(SystemUtil.GetPhysicalMemory()) + "\",";
 				text = text + "\"DiskSize\":\"" + DownLoadForm.GetSize(SystemUtil.GetDiskSize()) + "\",";
 				foreach (ManagementObject managementObject in new ManagementClass("Win32_Processor").GetInstances())
 				{
@@ -89,15 +75,7 @@ namespace GameDownLoad
 					{
 						if (propertyData.Name.Equals("Name") || propertyData.Name.Equals("AddressWidth"))
 						{
-							text = string.Concat(new string[]
-							{
-								text,
-								"\"",
-								propertyData.Name,
-								"\":\"",
-								managementObject[propertyData.Name]?.ToString(),
-								"\","
-							});
+							text = text + "\"" + propertyData.Name + "\":\"" + managementObject[propertyData.Name]?.ToString() + "\",";
 						}
 					}
 				}
@@ -169,10 +147,6 @@ namespace GameDownLoad
 					// The body is read only to drain it; its content is discarded.
 					streamReader.ReadToEnd();
 				}
-			}
-			catch (Exception)
-			{
-				throw;
 			}
 			finally
 			{
@@ -254,24 +228,14 @@ namespace GameDownLoad
 				}
 			}
 		}
-		public void ReqestNewConnection()
+		public void LaunchGame()
 		{
 			this.ReportToServer(9);
 			// The game receives the login details as one comma-separated argument, uid first.
-			string arguments = string.Concat(new string[]
-			{
-				"uid=",
-				MsgHandler.uid,
-				",token=",
-				this.token,
-				",pf=",
-				this.pf,
-				",extend=",
-				this.extend
-			});
+			string arguments = "uid=" + MsgHandler.uid + ",token=" + this.token + ",pf=" + this.pf + ",extend=" + this.extend;
 			string exeName;
 			// A publish.exe under sg_tmp takes precedence over the one under sg.
-			if (System.IO.File.Exists(Application.StartupPath + "/sg_tmp/publish.exe"))
+			if (File.Exists(Application.StartupPath + "/sg_tmp/publish.exe"))
 			{
 				// The trailing space separates the path from the arguments in the WinExec command
 				// line.
@@ -281,13 +245,13 @@ namespace GameDownLoad
 			{
 				exeName = "\"" + Application.StartupPath + "/sg/publish.exe\" ";
 			}
-			int num = MsgHandler.WinExec(exeName + "\"" + arguments + "\"", 1);
+			int result = MsgHandler.WinExec(exeName + "\"" + arguments + "\"", 1);
 			string text = "";
 			// WinExec returns a value above 31 on success. Codes without a message leave text
 			// empty, so only the number is reported.
-			if (num < 32)
+			if (result < 32)
 			{
-				switch (num)
+				switch (result)
 				{
 				case 0:
 					text = "系统内存或资源不够";
@@ -303,7 +267,7 @@ namespace GameDownLoad
 					break;
 				}
 				this.ReportToServer(11);
-				MsgHandler.ReportInfos(MsgHandler.TYPE_EXCEPTION, "\"WinExec_Fail\":\"" + num + text + "\"");
+				MsgHandler.ReportInfos(MsgHandler.TYPE_EXCEPTION, "\"WinExec_Fail\":\"" + result + text + "\"");
 				if (MessageBox.Show("游戏启动失败：" + text, "", MessageBoxButtons.OK) == DialogResult.OK)
 				{
 					Environment.Exit(0);

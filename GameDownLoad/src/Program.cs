@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Diagnostics;
-using Ionic.Zip;
 namespace GameDownLoad
 {
 	static class Program
@@ -16,14 +15,14 @@ namespace GameDownLoad
 			// copy.
 			Process[] processes = Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName);
             Process current = Process.GetCurrentProcess();
-            bool flag = false;
+            bool otherCopyRunning = false;
             for (int i = 0; i < processes.Length; i++) {
                 Process process = processes[i];
                 if (process.ProcessName == current.ProcessName && process.Id != current.Id) {
-                    flag = true;
+                    otherCopyRunning = true;
                 }
             }
-            if (flag) {
+            if (otherCopyRunning) {
                 // No message loop has started yet, so this just lets Main return and the process
                 // end.
                 Application.Exit();

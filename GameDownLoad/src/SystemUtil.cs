@@ -7,7 +7,7 @@ namespace GameDownLoad
 	/// </summary>
 	internal static class SystemUtil
 	{
-		public static long GetPhisicalMemory()
+		public static long GetPhysicalMemory()
 		{
 			long size = 0;
 			foreach (ManagementObject managementObject in new ManagementClass("Win32_ComputerSystem").GetInstances())
