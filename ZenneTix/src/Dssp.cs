@@ -50,12 +50,6 @@ namespace ZenneTix
         internal static void Send(int action_type)
         {
             JObject info = new JObject();
-            int t = 1;
-            if (action_type != 1)
-            {
-                t = action_type;
-            }
-
             int arc = 64;
             if (IntPtr.Size == 4)
             {
@@ -77,7 +71,7 @@ namespace ZenneTix
             info["business_type"] = "";
             info["gamecode"] = Macro.game_code;
             info["action_mode"] = "1";
-            info["action_type"] = t;
+            info["action_type"] = action_type;
             info["action_source"] = 2;
             info["client_ver"] = "1.0.5";
             info["remark_ext"] = new JObject() { { "channel_code", Macro.channel_code } };

@@ -26,7 +26,7 @@ namespace ZenneTix
                 var path = Path.Combine(
                             Path.GetDirectoryName(
                                 Application.ExecutablePath
-                                ) + "",
+                                ),
                             "game");
                 using (var proc = System.Diagnostics.Process.Start(Path.Combine(path, Macro.exe), arguments))
                 {
@@ -60,10 +60,9 @@ namespace ZenneTix
         {
             try
             {
-                var path = Path.Combine(
-                            (Path.GetDirectoryName(
+                var path = Path.GetDirectoryName(
                                 Application.ExecutablePath
-                                ) + ""));
+                                );
                 using (var proc = System.Diagnostics.Process.Start(
                     Path.Combine(path, "sendMsg.exe"), arguments))
                 {

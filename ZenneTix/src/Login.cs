@@ -18,7 +18,7 @@ namespace ZenneTix
                 {"channel_param", channel_param}
             };
 
-            Console.WriteLine(Regex.Replace(Regex.Replace(info.ToString(), " ", ""), @"\\r\\n", "").ToString());
+            Console.WriteLine(Regex.Replace(Regex.Replace(info.ToString(), " ", ""), @"\\r\\n", ""));
 
             var strData = "";
 
